@@ -102,6 +102,12 @@ namespace ElementyProgramowaniaWspolbieznego
 
         static void Main(string[] args)
         {
+            switch (args.Length > 0 ? args[0] : "")
+            {
+                case "petla": MainPętla(args); return;
+                case "zadanie": MainZadanie(args); return;
+                case "zadanie-metoda": MainZadanieMetoda(args); return;
+            }
             Console.WriteLine("Main - początek");
             // AsyncMain is async void, so this call returns at its first await and Main cannot
             // wait for it; Console.ReadLine below is what keeps the process alive until the

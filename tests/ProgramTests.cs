@@ -39,4 +39,38 @@ public class ProgramTests
         Assert.True(proces.WaitForExit(60000));
         Assert.Equal(0, proces.ExitCode);
     }
+
+    [Fact]
+    public void PetlaWypisujeTylkoCzasObliczen()
+    {
+        var zegar = Stopwatch.StartNew();
+        var linie = Uruchom("petla", 1, out var proces);
+        Assert.True(proces.WaitForExit(60000));
+        zegar.Stop();
+        var m = Regex.Match(linie[0], @"^Obliczenia sekwencyjne trwały (\d+) ms$");
+        Assert.True(m.Success, linie[0]);
+        Assert.InRange(long.Parse(m.Groups[1].Value), 0, zegar.ElapsedMilliseconds);
+        Assert.Equal(0, proces.ExitCode);
+        Assert.Equal("", proces.StandardOutput.ReadToEnd());
+    }
+
+    [Theory]
+    [InlineData("zadanie", "zadanie")]
+    [InlineData("zadanie-metoda", "zadanie-metoda asynchroniczna")]
+    public void ResultBlokujeWatekAzDoWynikuZadania(string wariant, string argument)
+    {
+        long przed = DateTime.Now.Ticks;
+        var linie = Uruchom(wariant, 4, out var proces);
+        long po = DateTime.Now.Ticks;
+        Assert.Single(linie[..2], l => Regex.IsMatch(l, @"^Początek działania akcji \(\d+\) - " + Regex.Escape(argument) + "$"));
+        var reszta = string.Join("\n", linie.Where(l => !l.StartsWith("Początek")));
+        var m = Regex.Match(reszta, @"^Akcja została uruchomiona \((\d+)\)\nKoniec działania akcji \(\d+\) - " +
+            Regex.Escape(argument) + @"\nZadanie \((\d+)\) - (\d+)$");
+        Assert.True(m.Success, reszta);
+        Assert.Equal(m.Groups[1].Value, m.Groups[2].Value);
+        Assert.InRange(long.Parse(m.Groups[3].Value), przed, po);
+        Assert.True(proces.WaitForExit(60000));
+        Assert.Equal(0, proces.ExitCode);
+        Assert.Equal("", proces.StandardOutput.ReadToEnd());
+    }
 }

@@ -45,10 +45,10 @@ public class ProgramTests
     {
         var zegar = Stopwatch.StartNew();
         var linie = Uruchom("petla", 1, out var proces);
-        Assert.True(proces.WaitForExit(60000));
-        zegar.Stop();
         var m = Regex.Match(linie[0], @"^Obliczenia sekwencyjne trwały (\d+) ms$");
         Assert.True(m.Success, linie[0]);
+        Assert.True(proces.WaitForExit(60000));
+        zegar.Stop();
         Assert.InRange(long.Parse(m.Groups[1].Value), 0, zegar.ElapsedMilliseconds);
         Assert.Equal(0, proces.ExitCode);
         Assert.Equal("", proces.StandardOutput.ReadToEnd());
